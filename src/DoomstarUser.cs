@@ -310,17 +310,17 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity {
 	/// GetStat writes.
 	/// </summary>
 	public void PopulateSteamUserStats () {
-		SteamUserStats.GetStat("AI_PLAYED", out aiPlayed);
+		SteamUserStats.GetStat("AI_GAMES", out aiPlayed);
 
 		SteamUserStats.GetStat("AI_WINS", out aiWins);
 
-		SteamUserStats.GetStat("AI_DRAWS", out aiDraws);
+		SteamUserStats.GetStat("AI_TIES", out aiDraws);
 
-		SteamUserStats.GetStat("AI_PLAYED", out aiPlayed);
+		SteamUserStats.GetStat("ONLINE_GAMES", out onlinePlayed);
 
-		SteamUserStats.GetStat("AI_WINS", out aiWins);
+		SteamUserStats.GetStat("ONLINE_WINS", out onlineWins);
 
-		SteamUserStats.GetStat("AI_DRAWS", out aiDraws);
+		SteamUserStats.GetStat("ONLINE_TIES", out onlineDraws);
 	}
 
 	public void RecordStartAIGame() {

@@ -274,9 +274,9 @@ public class InputManager : MonoBehaviour {
 															blackHoleDirections.Add(new BoardPosition(1, 0));
 															blackHoleDirections.Add(new BoardPosition(-1, 0));
 														} else if(blackHole.position.y != possibleMove.endPosition.y) {
-															if(blackHole.position.x < possibleMove.endPosition.x) {
+															if(blackHole.position.x > possibleMove.endPosition.x) {
 																blackHoleDirections.Add(new BoardPosition(-1, 0));
-															} else if(blackHole.position.x > possibleMove.endPosition.x) {
+															} else if(blackHole.position.x < possibleMove.endPosition.x) {
 																blackHoleDirections.Add(new BoardPosition(1, 0));
 															}
 														}
@@ -287,9 +287,9 @@ public class InputManager : MonoBehaviour {
 															blackHoleDirections.Add(new BoardPosition(0, 1));
 															blackHoleDirections.Add(new BoardPosition(0, -1));
 														} else if(blackHole.position.x != possibleMove.endPosition.x) {
-															if(blackHole.position.y < possibleMove.endPosition.y) {
+															if(blackHole.position.y > possibleMove.endPosition.y) {
 																blackHoleDirections.Add(new BoardPosition(0, -1));
-															} else if(blackHole.position.y > possibleMove.endPosition.y) {
+															} else if(blackHole.position.y < possibleMove.endPosition.y) {
 																blackHoleDirections.Add(new BoardPosition(0, 1));
 															}
 														}
@@ -377,9 +377,9 @@ public class InputManager : MonoBehaviour {
 														blackHoleDirections.Add(new BoardPosition(1, 0));
 														blackHoleDirections.Add(new BoardPosition(-1, 0));
 													} else if(blackHole.position.y != blackHoleWarpMove.endPosition.y) {
-														if(blackHole.position.x < blackHoleWarpMove.endPosition.x) {
+														if(blackHole.position.x > blackHoleWarpMove.endPosition.x) {
 															blackHoleDirections.Add(new BoardPosition(-1, 0));
-														} else if(blackHole.position.x > blackHoleWarpMove.endPosition.x) {
+														} else if(blackHole.position.x < blackHoleWarpMove.endPosition.x) {
 															blackHoleDirections.Add(new BoardPosition(1, 0));
 														}
 													}
@@ -387,9 +387,9 @@ public class InputManager : MonoBehaviour {
 														blackHoleDirections.Add(new BoardPosition(0, 1));
 														blackHoleDirections.Add(new BoardPosition(0, -1));
 													} else if(blackHole.position.x != blackHoleWarpMove.endPosition.x) {
-														if(blackHole.position.y < blackHoleWarpMove.endPosition.y) {
+														if(blackHole.position.y > blackHoleWarpMove.endPosition.y) {
 															blackHoleDirections.Add(new BoardPosition(0, -1));
-														} else if(blackHole.position.y > blackHoleWarpMove.endPosition.y) {
+														} else if(blackHole.position.y < blackHoleWarpMove.endPosition.y) {
 															blackHoleDirections.Add(new BoardPosition(0, 1));
 														}
 													}
@@ -493,8 +493,8 @@ public class InputManager : MonoBehaviour {
 				if(placementSelectedBoardTileRender != null) {
 					placementSelectedBoardTileRender.SetSelectedState(BoardTileRender.SelectedState.Unselected);
 				}
-				// Pieces with a preselected position cannot be picked up in Placement mode.
-				if(mode == BoardEntityMovementMode.Cheat || boardEntityRender.boardEntity.preselectedPosition == null) {
+				// Only own pieces without a preselected position can be picked up in Placement mode.
+				if(mode == BoardEntityMovementMode.Cheat || boardEntityRender.boardEntity.owner == Player.me && boardEntityRender.boardEntity.preselectedPosition == null) {
 					draggingBoardEntityRender = boardEntityRender;
 					Vector3 floorPosition;
 					if(GetFloorPositionAtScreenPosition(out floorPosition)) {

@@ -37,7 +37,7 @@ public class JSONMapper
                 target.Add(fieldName, list);
             }
         }
-        else if (fieldType.IsClass)
+        else if (fieldType.IsClass && fieldType != typeof(string))
         {
             target.Add(fieldName, ToJSON(fieldValue));
         }
@@ -91,6 +91,7 @@ public class JSONMapper
             if (!json.Contains(prop.Name))
             {
                 prop.SetValue(item, null, null);
+                continue;
             }
 
             if (prop.PropertyType.IsGenericType)
@@ -111,10 +112,10 @@ public class JSONMapper
                     prop.SetValue(item, list, null);
                 }
             }
-            else if (prop.PropertyType.IsClass)
+            else if (prop.PropertyType.IsClass && prop.PropertyType != typeof(string))
             {
                 object obj2 = Activator.CreateInstance(prop.PropertyType);
-                FromJSON((IDictionary)json, obj2);
+                FromJSON((IDictionary)json[prop.Name], obj2);
                 prop.SetValue(item, obj2, null);
             }
             else
@@ -161,6 +162,7 @@ public class JSONMapper
             if (!json.Contains(fieldInfo.Name))
             {
                 fieldInfo.SetValue(item, null);
+                continue;
             }
 
             if (fieldInfo.FieldType.IsGenericType)
@@ -178,10 +180,10 @@ public class JSONMapper
                     fieldInfo.SetValue(item, list);
                 }
             }
-            else if (fieldInfo.FieldType.IsClass)
+            else if (fieldInfo.FieldType.IsClass && fieldInfo.FieldType != typeof(string))
             {
                 object obj2 = Activator.CreateInstance(fieldInfo.FieldType);
-                FromJSON((IDictionary)json, obj2);
+                FromJSON((IDictionary)json[fieldInfo.Name], obj2);
                 fieldInfo.SetValue(item, obj2);
             }
             else

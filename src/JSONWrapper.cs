@@ -111,7 +111,7 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
     public void PutEnumList<U>(string name, List<U> target)
     {
         ArrayList jsonList = new ArrayList();
-        target.ForEach(obj => jsonList.Add(MiniJSON.jsonDecode(obj.ToString())));
+        target.ForEach(obj => jsonList.Add(obj.ToString()));
         if (data.Contains(name)) { data[name] = jsonList; }
         else { data.Add(name, jsonList); }
     }

@@ -1,0 +1,7 @@
+namespace MiroRix.UI {
+
+	public class AlertWindowParams : WindowParams {
+		public string title;
+		public string message;
+	}
+}

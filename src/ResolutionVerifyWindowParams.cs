@@ -1,0 +1,7 @@
+using MiroRix.UI;
+using UnityEngine;
+
+public class ResolutionVerifyWindowParams : WindowParams {
+	public Resolution newResolution;
+	public bool isFullScreen;
+}

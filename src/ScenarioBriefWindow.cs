@@ -1,0 +1,47 @@
+using System.Collections;
+using MiroRix.UI;
+using UnityEngine.UI;
+using TMPro;
+
+// Shows the chosen scenario before its game starts.
+public class ScenarioBriefWindow : DoomstarWindow {
+
+	public TMP_Text nameLbl;
+	public TMP_Text titleLbl;
+	public TMP_Text bodyLbl;
+	public Button startBtn;
+	public Button backBtn;
+
+	private Scenario scenario;
+
+	protected override void Enable() {
+		base.Enable();
+		startBtn.onClick.AddListener(DoStart);
+		backBtn.onClick.AddListener(DoBack);
+	}
+
+	protected override void Disable() {
+		base.Disable();
+		startBtn.onClick.RemoveListener(DoStart);
+		backBtn.onClick.RemoveListener(DoBack);
+	}
+
+	private void DoStart() {
+		SetCloseFunc(()=>{
+			SceneManager.instance.CreateGame(scenario.gameSettings);
+		});
+		CloseSelf();
+	}
+
+	private void DoBack() {
+		WindowManager.instance.OpenWindow<SinglePlayerMenuWindow>();
+	}
+
+	protected override IEnumerator ProcessOpen(WindowParams parameters) {
+		scenario = ((ScenarioBriefWindowParams)parameters).scenario;
+		nameLbl.text = scenario.character.GetName();
+		titleLbl.text = ScriptLocalization.Get(scenario.titleText);
+		bodyLbl.text = ScriptLocalization.Get(scenario.introText);
+		return base.ProcessOpen(parameters);
+	}
+}

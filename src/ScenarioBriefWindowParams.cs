@@ -1,0 +1,6 @@
+using MiroRix.UI;
+
+public class ScenarioBriefWindowParams : WindowParams {
+
+	public Scenario scenario;
+}

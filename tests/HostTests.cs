@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using Xunit;
+
+// The engine stand-in is one static world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class HostTests {
+
+	[Fact]
+	public void ExampleInputPlaysTheFirstScenarioToItsEnd() {
+		UnityEngine.Engine.Reset();
+		UnityEngine.PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+		var output = new StringWriter();
+		var stdout = Console.Out;
+		Console.SetOut(output);
+		try {
+			Host.Scene.Build();
+			foreach(var line in File.ReadLines(Path.Combine(AppContext.BaseDirectory, "example.txt"))) {
+				Host.Runner.Run(line);
+			}
+		} finally {
+			Console.SetOut(stdout);
+			DevTools.isAIPlayMoves = false;
+		}
+		Assert.Contains("\"First Command\"", output.ToString());
+		Assert.Matches("titleLbl \\(.*\\) \"(Victory|Defeat|Draw)\"", output.ToString());
+		Assert.Null(Game.instance);
+		Assert.IsType<SinglePlayerMenuWindow>(MiroRix.UI.WindowManager.instance.GetCurrentWindow());
+	}
+}
