@@ -248,7 +248,6 @@ namespace Host {
 			w.titleLbl = Label("titleLbl", w.transform);
 			w.bodyLbl = Label("bodyLbl", w.transform);
 			w.startBtn = Btn("startBtn", w.transform, "Start");
-			w.backBtn = Btn("backBtn", w.transform, "Back");
 			return w;
 		}
 

@@ -36,13 +36,19 @@ public class Game {
 		game.settings = settings;
 		game.isAIGame = isAIGame;
 		game.players = new List<Player>{
-			new Player{ id = 0, name = string.IsNullOrEmpty(DoomstarUser.me.name) ? "Commander" : DoomstarUser.me.name },
+			new Player{ id = 0, name = DoomstarUser.me.name },
 			new Player{ id = 1, name = settings.ai.character.GetName(), ai = settings.ai }
 		};
 		Player.me = game.players[0];
 		game.board = new Board(settings, game.players);
 		AILogic.Init(game, game.players[1], game.players[0]);
 		AILogic.PlaceBoardEntities();
+		// Pieces Player.me does not place (the AI's fleet, black holes) are preselected.
+		foreach (BoardEntity ent in game.board.entities) {
+			if (ent.owner != Player.me) {
+				ent.preselectedPosition = ent.position;
+			}
+		}
 		GameRender.instance.Init(game);
 		game.board.UpdatePlacementBoardEntityQuantities();
 		if (game.isAIGame) {

@@ -493,8 +493,8 @@ public class InputManager : MonoBehaviour {
 				if(placementSelectedBoardTileRender != null) {
 					placementSelectedBoardTileRender.SetSelectedState(BoardTileRender.SelectedState.Unselected);
 				}
-				// Only own pieces without a preselected position can be picked up in Placement mode.
-				if(mode == BoardEntityMovementMode.Cheat || boardEntityRender.boardEntity.owner == Player.me && boardEntityRender.boardEntity.preselectedPosition == null) {
+				// Pieces with a preselected position cannot be picked up in Placement mode.
+				if(mode == BoardEntityMovementMode.Cheat || boardEntityRender.boardEntity.preselectedPosition == null) {
 					draggingBoardEntityRender = boardEntityRender;
 					Vector3 floorPosition;
 					if(GetFloorPositionAtScreenPosition(out floorPosition)) {

@@ -10,20 +10,17 @@ public class ScenarioBriefWindow : DoomstarWindow {
 	public TMP_Text titleLbl;
 	public TMP_Text bodyLbl;
 	public Button startBtn;
-	public Button backBtn;
 
 	private Scenario scenario;
 
 	protected override void Enable() {
 		base.Enable();
 		startBtn.onClick.AddListener(DoStart);
-		backBtn.onClick.AddListener(DoBack);
 	}
 
 	protected override void Disable() {
 		base.Disable();
 		startBtn.onClick.RemoveListener(DoStart);
-		backBtn.onClick.RemoveListener(DoBack);
 	}
 
 	private void DoStart() {
@@ -31,10 +28,6 @@ public class ScenarioBriefWindow : DoomstarWindow {
 			SceneManager.instance.CreateGame(scenario.gameSettings);
 		});
 		CloseSelf();
-	}
-
-	private void DoBack() {
-		WindowManager.instance.OpenWindow<SinglePlayerMenuWindow>();
 	}
 
 	protected override IEnumerator ProcessOpen(WindowParams parameters) {

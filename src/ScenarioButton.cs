@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-// One scenario of the selected character in SinglePlayerMenuWindow; a locked one ignores clicks.
+// One scenario of the selected character in SinglePlayerMenuWindow.
 public class ScenarioButton : MonoBehaviour {
 
 	public Button button;
@@ -12,19 +12,15 @@ public class ScenarioButton : MonoBehaviour {
 	public GameObject lastGrp;
 
 	private int index;
-	private bool unlocked;
 
 	void Awake() {
 		button.onClick.AddListener(()=>{
-			if(unlocked) {
-				GetComponentInParent<SinglePlayerMenuWindow>().ClickScenario(index);
-			}
+			GetComponentInParent<SinglePlayerMenuWindow>().ClickScenario(index);
 		});
 	}
 
 	public void Init(int index, bool completed, bool unlocked, bool isLast) {
 		this.index = index;
-		this.unlocked = unlocked;
 		numberLbl.text = (index + 1).ToString();
 		completedGrp.SetActive(completed);
 		lockedGrp.SetActive(!unlocked);

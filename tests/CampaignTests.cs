@@ -53,9 +53,6 @@ public class CampaignTests : IDisposable {
 		Assert.Equal("First Command", Text("scenarioTitleLbl"));
 		Assert.Equal("6x8", Text("scenarioBoardSizeLbl"));
 		Assert.Equal("7", Text("scenarioShipCountLbl"));
-		// A locked scenario button ignores the click.
-		Runner.Run("press scenarioBtn2");
-		Assert.Equal("First Command", Text("scenarioTitleLbl"));
 
 		Runner.Run("press Alien");
 		Assert.Equal("Nkung", Text("titleLbl"));

@@ -84,7 +84,8 @@ public class GameTests {
 		Assert.Equal(4, new HashSet<string>(aiPieces.ConvertAll(e => e.position.ToString())).Count);
 		Assert.Equal(0, Get(ai, T.COMMAND_SHIP).position.y);
 		Assert.All(board.GetBoardEntitiesByPlayer(Player.me), e => Assert.Null(e.position));
-		Assert.Contains(Chat(), new[] { "At ease, Commander.", "Stand to, Commander.", "Begin, Commander." });
+		var name = Player.me.name;
+		Assert.Contains(Chat(), new[] { "At ease, " + name + ".", "Stand to, " + name + ".", "Begin, " + name + "." });
 	}
 
 	[Fact]
