@@ -112,6 +112,8 @@ public class OnlineTests : IClassFixture<OnlineTests.Server>, IDisposable {
 
 	[Fact]
 	public void ProfileOffSteamIsKeptInPlayerPrefs() {
+		// The Gravatar fetch goes to a closed loopback port and fails quietly.
+		WWW.hostMap = "gravatar.com=127.0.0.1:9";
 		Start(Platform.Itch);
 		var log = new StringWriter();
 		var stdout = Console.Out;
