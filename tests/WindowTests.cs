@@ -59,6 +59,32 @@ public class WindowTests {
 	}
 
 	[Fact]
+	public void LoadingShowsOnlyAfterThreeSecondsAndPulses() {
+		var settings = ResourceSingleton<DoomstarSettings>.Instance;
+		var storage = Steamworks.SteamSettings.remoteStorageDir;
+		Steamworks.SteamSettings.remoteStorageDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+		settings.platformType = DoomstarSettings.PlatformType.Steam;
+		try {
+			// Loading on Steam waits until Steam has woken.
+			UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectsOfType<SteamManager>()[0]);
+			Runner.Run("wait 3");
+			var loadingGrp = ((SplashWindow)Current()).loadingGrp;
+			Assert.False(loadingGrp.gameObject.activeSelf);
+			Runner.Run("wait 1.2");
+			Assert.True(loadingGrp.gameObject.activeSelf);
+			var alpha = loadingGrp.alpha;
+			Runner.Step(3);
+			Assert.NotEqual(alpha, loadingGrp.alpha);
+			new GameObject("SteamManager").AddComponent<SteamManager>();
+			Runner.Run("wait 2");
+			Assert.IsType<MainMenuWindow>(Current());
+		} finally {
+			settings.platformType = DoomstarSettings.PlatformType.Itch;
+			Steamworks.SteamSettings.remoteStorageDir = storage;
+		}
+	}
+
+	[Fact]
 	public void EnterGameOpensTheMatchingBoardElseMainMenu() {
 		Runner.Run("wait 3");
 		SceneManager.instance.EnterGame("42");
