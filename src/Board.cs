@@ -67,7 +67,7 @@ public class Board {
 	}
 
 	public List<BoardEntity> GetSurroundingBlackHoles(BoardPosition pos) {
-		return entities.FindAll(ent => ent.type == BoardEntity.Type.BLACK_HOLE && ent.position != pos && BoardPosition.Distance(ent.position, pos) == 1);
+		return entities.FindAll(ent => ent.type == BoardEntity.Type.BLACK_HOLE && BoardPosition.Distance(ent.position, pos) == 1);
 	}
 
 	/// <summary>

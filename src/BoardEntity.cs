@@ -145,19 +145,7 @@ public class BoardEntity {
 		}
 		BoardPosition from = fromPosition ?? position;
 		if (includeSteps) {
-			foreach (BoardPosition step in steps) {
-				BoardPosition end = from + step;
-				if (!IsFreeEnd(end)) {
-					continue;
-				}
-				moves.Add(new TurnActionMove{ endPosition = end, boardEntity = this, isRetreat = isRetreat });
-				if (IsFighter() && IsEmpty(end)) {
-					BoardPosition end2 = end + step;
-					if (IsFreeEnd(end2)) {
-						moves.Add(new TurnActionMove{ endPosition = end2, boardEntity = this, isRetreat = isRetreat });
-					}
-				}
-			}
+			AddSteps(moves, from, IsFighter(), isRetreat);
 			return moves;
 		}
 		if (!IsEmpty(from)) {
@@ -197,16 +185,22 @@ public class BoardEntity {
 	/// </summary>
 	public List<TurnActionMove> GetUnknownPossibleActionMoves() {
 		List<TurnActionMove> moves = new List<TurnActionMove>();
+		AddSteps(moves, position, true, false);
+		return moves;
+	}
+
+	// One-tile steps, and two tiles straight over an empty tile when twoTiles.
+	void AddSteps(List<TurnActionMove> moves, BoardPosition from, bool twoTiles, bool isRetreat) {
 		foreach (BoardPosition step in steps) {
-			BoardPosition end = position + step;
-			if (IsFreeEnd(end)) {
-				moves.Add(new TurnActionMove{ endPosition = end, boardEntity = this });
-				if (IsEmpty(end) && IsFreeEnd(end + step)) {
-					moves.Add(new TurnActionMove{ endPosition = end + step, boardEntity = this });
-				}
+			BoardPosition end = from + step;
+			if (!IsFreeEnd(end)) {
+				continue;
+			}
+			moves.Add(new TurnActionMove{ endPosition = end, boardEntity = this, isRetreat = isRetreat });
+			if (twoTiles && IsEmpty(end) && IsFreeEnd(end + step)) {
+				moves.Add(new TurnActionMove{ endPosition = end + step, boardEntity = this, isRetreat = isRetreat });
 			}
 		}
-		return moves;
 	}
 
 	/// <summary>

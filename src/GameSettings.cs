@@ -53,7 +53,6 @@ public class GameSettings : IJSONEntity {
 		p1Entities = GetCollections(json, "p1Entities");
 		p2Entities = GetCollections(json, "p2Entities");
 		blackHoles = json.GetList<BoardPosition>("blackHoles") ?? new List<BoardPosition>();
-		Populate();
 	}
 
 	static List<BoardEntityCollection> GetCollections(JSONWrapper json, string name) {

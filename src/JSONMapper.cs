@@ -14,7 +14,7 @@ public class JSONMapper
     /// <summary>
     /// Writes one member into target under its member name. Null values are skipped, so the key is
     /// simply absent. Enums are stored as their name string. List&lt;&gt; members become an
-    /// ArrayList of nested tables, and other reference types become one nested table. Among other
+    /// ArrayList of nested tables, and other reference types except string become one nested table. Among other
     /// value types only int and float are written.
     /// </summary>
     private static void UnMap(Hashtable target, object item, object fieldValue, string fieldName, Type fieldType)

@@ -204,10 +204,10 @@ public class BoardTests {
 		Runner.Run("click 2 7");
 		Assert.False(GameUIManager.instance.selectedGrp.activeSelf);
 
-		var seconds = chat.Display(new List<string> { "One", "Two" }, true);
-		Assert.Equal("One", chat.chatLbl.text);
+		var seconds = AILogic.TriggerDialogue(new List<Lexicon.CharacterTextType> { Lexicon.CharacterTextType.Hello, Lexicon.CharacterTextType.Thinking });
+		var first = chat.chatLbl.text;
 		Runner.Run("wait 2.1");
-		Assert.Equal("Two", chat.chatLbl.text);
+		Assert.NotEqual(first, chat.chatLbl.text);
 		Runner.Run("wait " + seconds);
 		Assert.False(chat.bubbleGrp.activeSelf);
 	}

@@ -210,10 +210,23 @@ public class GameTests {
 
 	[Fact]
 	public void TakingTheEnemyCommandShipWinsTheCampaignScenario() {
-		var scenario = new Scenario { id = 4242, triggers = new List<Trigger>() };
+		var win = new Trigger { type = Trigger.Type.WIN, resultType = Trigger.ResultType.RECORD_ACHIEVEMENT, int1 = (int)AchievementID.CAMPAIGN_ADMIRAL };
+		var scenario = new Scenario { id = 4242, triggers = new List<Trigger> { win } };
 		NewGame(AI.SetupIntelligence.BASIC, scenario);
 		Arrange((Player.me, T.LIGHT_FIGHTER, 1, 5), (Player.me, T.COMMAND_SHIP, 5, 7), (ai, T.COMMAND_SHIP, 1, 4));
-		Play(T.LIGHT_FIGHTER, P(1, 4));
+		// On Steam, so that the WIN trigger's achievement is recorded.
+		var settings = ResourceSingleton<DoomstarSettings>.Instance;
+		var storage = Steamworks.SteamSettings.remoteStorageDir;
+		Steamworks.SteamSettings.remoteStorageDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+		settings.platformType = DoomstarSettings.PlatformType.Steam;
+		try {
+			Play(T.LIGHT_FIGHTER, P(1, 4));
+		} finally {
+			settings.platformType = DoomstarSettings.PlatformType.Itch;
+			Steamworks.SteamSettings.remoteStorageDir = storage;
+		}
+		Steamworks.SteamUserStats.GetAchievement("CAMPAIGN_ADMIRAL", out bool achieved);
+		Assert.True(achieved);
 		Assert.Equal(Game.State.ENDED, Game.instance.state);
 		Runner.Step(2);
 		Assert.Equal("Victory", AlertTitle());

@@ -21,10 +21,10 @@ public class HostTests {
 			}
 		} finally {
 			Console.SetOut(stdout);
-			DevTools.isAIPlayMoves = false;
 		}
 		Assert.Contains("\"First Command\"", output.ToString());
-		Assert.Matches("titleLbl \\(.*\\) \"(Victory|Defeat|Draw)\"", output.ToString());
+		Assert.Matches("titleLbl \\(.*\\) \"Victory\"", output.ToString());
+		Assert.Contains("\"Minefields\"", output.ToString());
 		Assert.Null(Game.instance);
 		Assert.IsType<SinglePlayerMenuWindow>(MiroRix.UI.WindowManager.instance.GetCurrentWindow());
 	}

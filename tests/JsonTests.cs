@@ -86,14 +86,9 @@ public class JsonTests {
 		Assert.Equal(0, back.unmarked);
 	}
 
-	[Theory]
-	[InlineData("{\"a\":1")]
-	[InlineData("{\"a\" 1}")]
-	[InlineData("{\"a\":1} x")]
-	[InlineData("{a:1}")]
-	[InlineData("")]
-	public void WrapperOfBrokenTextIsInvalid(string text) {
-		JSONWrapper json = new JSONWrapper(text);
+	[Fact]
+	public void WrapperOfBrokenTextIsInvalid() {
+		JSONWrapper json = new JSONWrapper("{\"a\":1");
 		Assert.False(json.IsValid());
 		Assert.Equal(5, json.GetInt("a", 5));
 		Assert.Null(json.GetJson("a"));

@@ -5,7 +5,6 @@ namespace TMPro {
 	public class TMP_Text : UnityEngine.UI.Graphic {
 		[SerializeField] protected string m_text = "";
 		public virtual string text { get => m_text; set => m_text = value; }
-		public float fontSize = 36f;
 	}
 
 	public class TextMeshProUGUI : TMP_Text { }

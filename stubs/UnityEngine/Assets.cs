@@ -7,10 +7,9 @@ namespace UnityEngine {
 
 	public class Texture2D : Object {
 		public int width, height;
-		byte[] data;
 		public Texture2D(int width, int height, TextureFormat format = TextureFormat.RGBA32, bool mipChain = false) { this.width = width; this.height = height; }
-		public void LoadRawTextureData(byte[] bytes) => data = bytes;
-		public void LoadImage(byte[] bytes) => data = bytes;
+		public void LoadRawTextureData(byte[] bytes) { }
+		public void LoadImage(byte[] bytes) { }
 		public void Apply() { }
 	}
 
@@ -28,8 +27,7 @@ namespace UnityEngine {
 
 	public class ParticleSystem : Component {
 		public float duration = 1f;
-		public bool isPlaying { get; private set; }
-		public void Play() { foreach (var p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = true; }
+		public void Play() { }
 	}
 
 	[Serializable]

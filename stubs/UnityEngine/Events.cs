@@ -12,7 +12,6 @@ namespace UnityEngine.Events {
 		protected void Add(Delegate d) => calls.Add(d);
 		protected void Remove(Delegate d) => calls.Remove(d);
 		protected Delegate[] Snapshot() => calls.ToArray();
-		public void RemoveAllListeners() => calls.Clear();
 
 		// A copy for an instantiated hierarchy: listeners on objects inside the copy are re-pointed to their copies.
 		internal UnityEventBase CloneFor(Dictionary<object, object> map) {

@@ -18,7 +18,6 @@ namespace UnityEngine {
 		public static bool operator !=(Object a, Object b) => !(a == b);
 		public override bool Equals(object o) => o == null ? IsNull(this) : ReferenceEquals(this, o);
 		public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-		public int GetInstanceID() => RuntimeHelpers.GetHashCode(this);
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		// Takes effect at the end of the frame (after t seconds), as in Unity.
