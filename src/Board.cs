@@ -42,7 +42,7 @@ public class Board {
 	}
 
 	public List<BoardEntity> GetBoardEntitiesByPosition(BoardPosition pos) {
-		return entities.FindAll(ent => ent.position == pos && ent.IsAlive() && !ent.aiIsBeingIgnored);
+		return entities.FindAll(ent => pos != null && ent.position == pos && ent.IsAlive() && !ent.aiIsBeingIgnored);
 	}
 
 	public BoardEntity GetBoardEntityByPosition(BoardPosition pos, BoardEntity ignore = null) {

@@ -147,21 +147,23 @@ public class Game {
 	}
 
 	/// <summary>
-	/// Plays the current action through GameRender; with no action the turn passes.
+	/// Plays the current action through GameRender, after which it is no longer the one being
+	/// chosen; with no action the turn passes.
 	/// </summary>
 	public void SubmitTurnAction() {
 		if (currentTurnAction == null) {
 			EndTurn();
 			return;
 		}
+		TurnAction action = currentTurnAction;
+		currentTurn = null;
+		currentTurnAction = null;
 		isProcessingTurnAction = true;
 		GameRender.instance.ClearAllBoardTileRenderStates();
-		GameRender.instance.PlayTurnAction(currentTurnAction, OnTurnActionPlayed);
+		GameRender.instance.PlayTurnAction(action, OnTurnActionPlayed);
 	}
 
 	void OnTurnActionPlayed() {
-		currentTurn = null;
-		currentTurnAction = null;
 		isProcessingTurnAction = false;
 		EndTurn();
 	}

@@ -90,6 +90,17 @@ public class BoardTests {
 	[Fact]
 	public void PiecesArePlacedByClickAndDragSwappedAndSentBack() {
 		StartGame();
+		// A stack dragged out while the command ship is still unplaced: no exception.
+		var errors = new StringWriter();
+		var stderr = Console.Error;
+		Console.SetError(errors);
+		try {
+			Runner.Run("drag StageHEAVY_FIGHTER 4,6");
+		} finally {
+			Console.SetError(stderr);
+		}
+		Assert.Equal("", errors.ToString());
+		Assert.Equal(T.HEAVY_FIGHTER, At(4, 6).type);
 		Runner.Run("click StageCOMMAND_SHIP");
 		Runner.Run("click 2 7");
 		Assert.Equal(T.COMMAND_SHIP, At(2, 7).type);
@@ -106,7 +117,6 @@ public class BoardTests {
 		Runner.Run("click 1 6");
 		Runner.Run("click 3 6");
 		Assert.Equal(T.LIGHT_FIGHTER, At(3, 6).type);
-		Runner.Run("drag StageHEAVY_FIGHTER 5,7");
 		Assert.Equal(Game.State.IN_PROGRESS, Game.instance.state);
 	}
 

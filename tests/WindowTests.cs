@@ -184,7 +184,15 @@ public class WindowTests {
 		Assert.Null(Game.instance.currentTurnAction);
 		Assert.Empty(WindowManager.instance.GetCurrentWindows());
 
+		// Once submitted, the move is no longer cancelled: Escape pauses and it plays on.
+		var move = mover.GetPossibleActionMoves()[0];
+		Game.instance.AddTurnActionMove(mover, move);
+		Game.instance.SubmitTurnAction();
+		Runner.Run("wait 0.3");
 		Runner.Run("key Escape");
+		Assert.IsType<GamePausedWindow>(Current());
+		Runner.Run("wait 2");
+		Assert.True(mover.position == move.endPosition);
 		Runner.Run("press quitBtn");
 		Runner.Run("wait 1");
 		Assert.Null(Game.instance);
