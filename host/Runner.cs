@@ -26,7 +26,9 @@ namespace Host {
 			case "press":
 				var go = Find(a[1]);
 				var toggle = go.GetComponent<Toggle>();
-				if(toggle != null) {
+				if(!go.GetComponent<Selectable>().interactable) {
+					Console.WriteLine("press " + a[1] + ": not interactable");
+				} else if(toggle != null) {
 					toggle.isOn = !toggle.isOn;
 				} else {
 					go.GetComponent<Button>().onClick.Invoke();

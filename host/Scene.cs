@@ -203,6 +203,7 @@ namespace Host {
 			var w = Window<MainMenuWindow>();
 			w.singlePlayerBtn = Btn("singlePlayerBtn", w.transform, "Single Player");
 			w.optionsBtn = Btn("optionsBtn", w.transform, "Options");
+			w.updateLbl = Label("updateLbl", w.transform, "An update is available");
 			return w;
 		}
 

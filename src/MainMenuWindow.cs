@@ -1,13 +1,17 @@
 using MiroRix.UI;
+using TMPro;
 using UnityEngine.UI;
 
 public class MainMenuWindow : DoomstarWindow {
 
 	public Button singlePlayerBtn;
 	public Button optionsBtn;
+	// Shown when SplashWindow's update check found a newer version.
+	public TMP_Text updateLbl;
 
 	protected override void Enable() {
 		base.Enable();
+		updateLbl.gameObject.SetActive(ResourceSingleton<DoomstarSettings>.Instance.isUpdateAvailable);
 		singlePlayerBtn.onClick.AddListener(DoSinglePlayer);
 		optionsBtn.onClick.AddListener(DoOptions);
 	}

@@ -24,6 +24,7 @@ public class ScenarioButton : MonoBehaviour {
 		numberLbl.text = (index + 1).ToString();
 		completedGrp.SetActive(completed);
 		lockedGrp.SetActive(!unlocked);
+		button.interactable = unlocked;
 		lastGrp.SetActive(isLast);
 	}
 }

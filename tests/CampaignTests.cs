@@ -53,6 +53,9 @@ public class CampaignTests : IDisposable {
 		Assert.Equal("First Command", Text("scenarioTitleLbl"));
 		Assert.Equal("6x8", Text("scenarioBoardSizeLbl"));
 		Assert.Equal("7", Text("scenarioShipCountLbl"));
+		// The Admiral's second scenario is locked: its button does not take the press.
+		Runner.Run("press scenarioBtn2");
+		Assert.Equal("First Command", Text("scenarioTitleLbl"));
 
 		Runner.Run("press Alien");
 		Assert.Equal("Nkung", Text("titleLbl"));

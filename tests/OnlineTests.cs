@@ -246,5 +246,6 @@ public class OnlineTests : IClassFixture<OnlineTests.Server>, IDisposable {
 		settings.version = version;
 		Start(Platform.Itch);
 		Assert.Equal(newer, settings.isUpdateAvailable);
+		Assert.Equal(newer, ((MainMenuWindow)MiroRix.UI.WindowManager.instance.GetCurrentWindow()).updateLbl.gameObject.activeSelf);
 	}
 }

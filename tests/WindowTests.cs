@@ -35,7 +35,18 @@ public class WindowTests {
 		Runner.Run("press visualSettingsBtn");
 		Assert.IsType<VisualSettingsWindow>(Current());
 		Runner.Run("choose resolutionDrp 0");
-		Runner.Run("press applyBtn");
+		var dump = Engine.Dump();
+		Assert.Matches("resolutionDrp .* \"1280x720\"\n", dump);
+		Assert.Matches("fullScreenChk .* on\n", dump);
+		var log = new StringWriter();
+		var stdout = Console.Out;
+		Console.SetOut(log);
+		try {
+			Runner.Run("press applyBtn");
+		} finally {
+			Console.SetOut(stdout);
+		}
+		Assert.Contains("[screen] 1280x720 full screen on\n", log.ToString());
 		Assert.IsType<ResolutionVerifyWindow>(Current());
 		Assert.Equal(1280, Screen.width);
 		Assert.Equal("Reverting in 10...", Text("revertingLbl"));

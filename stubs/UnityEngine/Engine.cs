@@ -28,7 +28,8 @@ namespace UnityEngine {
 			Input.EndFrame();
 		}
 
-		// Each active object, in hierarchy order, indented by depth: name, world position and any label text.
+		// Each active object, in hierarchy order, indented by depth: name, world position, any label text or
+		// chosen dropdown option, and whether a toggle is on.
 		public static string Dump() {
 			var sb = new StringBuilder();
 			foreach (var root in roots.ToArray()) Dump(root, 0, sb);
@@ -38,7 +39,11 @@ namespace UnityEngine {
 			if (!go.active) return;
 			sb.Append(' ', depth * 2).Append(go.name).Append(' ').Append(go.transform.position.ToString());
 			var text = go.GetComponent<UI.Text>()?.text ?? go.GetComponent<TMPro.TMP_Text>()?.text;
+			var dropdown = go.GetComponent<UI.Dropdown>();
+			if (dropdown != null && dropdown.options.Count > 0) text = dropdown.options[dropdown.value].text;
 			if (text != null) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+			var toggle = go.GetComponent<UI.Toggle>();
+			if (toggle != null) sb.Append(toggle.isOn ? " on" : " off");
 			sb.Append('\n');
 			foreach (var ch in go.transform.children) Dump(ch.gameObject, depth + 1, sb);
 		}

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine (plain stand-in, no rendering): PlayerPrefs (a JSON file), Screen,
+// Stands in for the Unity engine (plain stand-in, no rendering): PlayerPrefs (a JSON file), Screen (logs each resolution set),
 // Application, Resources (files under Resources.root), TextAsset, ScriptableObject.
 using System;
 using System.Collections.Generic;
@@ -40,6 +40,7 @@ namespace UnityEngine {
 			width = w;
 			height = h;
 			fullScreen = full;
+			Debug.Log("[screen] " + w + "x" + h + " full screen " + (full ? "on" : "off"));
 		}
 	}
 

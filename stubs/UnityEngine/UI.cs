@@ -1,5 +1,5 @@
 // Stands in for the Unity engine (plain stand-in, no rendering): UnityEngine.UI widgets. The host
-// presses a button with button.onClick.Invoke().
+// presses a button with button.onClick.Invoke() while it is interactable.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -14,7 +14,9 @@ namespace UnityEngine.UI {
 		public virtual string text { get => m_Text; set => m_Text = value; }
 	}
 
-	public class Selectable : MonoBehaviour { }
+	public class Selectable : MonoBehaviour {
+		public bool interactable = true;
+	}
 
 	public class Button : Selectable {
 		public class ButtonClickedEvent : UnityEvent { }
