@@ -166,6 +166,7 @@ namespace Host {
 			e.searcherPrefab = Ship("Searcher", m);
 			e.doomstarPrefab = Ship("Doomstar", m);
 			e.quantumShipPrefab = Ship("QuantumShip", m);
+			e.longLancePrefab = Ship("LongLance", m);
 			e.unknownShipPrefab = Ship("UnknownShip", m);
 			var hole = Prefab("BlackHole").AddComponent<BlackHoleRender>();
 			hole.planet = Group("Planet", hole.transform).transform;

@@ -17,6 +17,7 @@ public class BoardEntityRender : MonoBehaviour
 	public GameObject searcherPrefab;
 	public GameObject doomstarPrefab;
 	public GameObject quantumShipPrefab;
+	public GameObject longLancePrefab;
 	public GameObject unknownShipPrefab;
 
 	public AnimationCurve bankCurve;
@@ -152,8 +153,8 @@ public class BoardEntityRender : MonoBehaviour
 			ship.transform.localRotation = oldRotation;
 			Vector3 newEuler = Quaternion.Lerp(shipStartRotation, shipTargetRotation, 0.1f).eulerAngles;
 			// Samples 10% into the turn to learn which way the yaw moves, which sets the bank
-			// side.
-			rotationDir = shipStartRotation.eulerAngles.y > newEuler.y ? 1 : -1;
+			// side; the signed difference stays right across the wrap from 0 to 360.
+			rotationDir = Mathf.DeltaAngle(newEuler.y, shipStartRotation.eulerAngles.y) > 0 ? 1 : -1;
 			isRotating = true;
 			startRotationMark = Time.time;
 			for (int t = 0; t < shipInstanceRenders.Length; t++)
@@ -416,6 +417,9 @@ public class BoardEntityRender : MonoBehaviour
 				break;
             case BoardEntity.Type.QUANTUM_SHIP:
                 realShip = Instantiate(quantumShipPrefab);
+                break;
+            case BoardEntity.Type.LONG_LANCE:
+                realShip = Instantiate(longLancePrefab);
                 break;
 
 		}

@@ -8,8 +8,8 @@ public class CustomUIToggle : MonoBehaviour {
 	public GameObject[] toggleGraphics;
 	// Use this for initialization
 	private void Awake () {
-		// Applies the off look whatever toggle.isOn holds; only later changes update the visuals.
-		OnChange(false);
+		// Applies the look of the current toggle.isOn; later changes update it through OnEnable's listener.
+		OnChange(toggle.isOn);
 	}
 	
 	protected void OnEnable () {

@@ -597,7 +597,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity {
 				multiplayerGames = new List<MultiplayerGameInfo>(newGames);
 				multiplayerGames.Sort(delegate(MultiplayerGameInfo m1, MultiplayerGameInfo m2) {
 					if (m1.status == MultiplayerGameInfo.Status.Active && m2.status == MultiplayerGameInfo.Status.Active) {
-						return m1.turnId == DoomstarUser.me.id? -1 : 1;
+						return (m2.turnId == DoomstarUser.me.id).CompareTo(m1.turnId == DoomstarUser.me.id);
 					} else {
 						return m1.status.CompareTo(m2.status);
 					}

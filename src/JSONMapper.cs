@@ -118,6 +118,10 @@ public class JSONMapper
                 FromJSON((IDictionary)json[prop.Name], obj2);
                 prop.SetValue(item, obj2, null);
             }
+            else if (prop.PropertyType.IsEnum)
+            {
+                prop.SetValue(item, Enum.Parse(prop.PropertyType, (string)json[prop.Name]), null);
+            }
             else
             {
                 // These are unboxing casts and do not convert, so the stored object must box
@@ -185,6 +189,10 @@ public class JSONMapper
                 object obj2 = Activator.CreateInstance(fieldInfo.FieldType);
                 FromJSON((IDictionary)json[fieldInfo.Name], obj2);
                 fieldInfo.SetValue(item, obj2);
+            }
+            else if (fieldInfo.FieldType.IsEnum)
+            {
+                fieldInfo.SetValue(item, Enum.Parse(fieldInfo.FieldType, (string)json[fieldInfo.Name]));
             }
             else
             {

@@ -160,7 +160,7 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
 
         // TryParse sets target to false when it fails, which is why GetBool restores defaultVal
         // afterwards.
-        return bool.TryParse(data[name].ToString(), out target);
+        return bool.TryParse(data[name]?.ToString(), out target);
 
     }
 
@@ -222,7 +222,7 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
 		
         // The value is parsed from its text, so a stored 3.5 fails while a whole number parses. On
         // failure target is set to 0.
-        return int.TryParse(data[name].ToString(), out target);
+        return int.TryParse(data[name]?.ToString(), out target);
     }
 
     public JSONWrapper GetJson(string name)
@@ -252,7 +252,7 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
         if (!IsValid() || !data.Contains(name))
             return false;
 
-        return long.TryParse(data[name].ToString(), out target);
+        return long.TryParse(data[name]?.ToString(), out target);
     }
 
     public long GetLong(string name, long defaultVal)
@@ -268,7 +268,7 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
         if (!IsValid() || !data.Contains(name))
 			return false;
 		
-        return double.TryParse(data[name].ToString(), out target);
+        return double.TryParse(data[name]?.ToString(), out target);
 	}
 	
 	public bool Get(string name, ref float target)
@@ -276,7 +276,7 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
         if (!IsValid() || !data.Contains(name))
 			return false;
 		
-        return float.TryParse(data[name].ToString(), out target);
+        return float.TryParse(data[name]?.ToString(), out target);
 	}
 	
 	public bool Get(string name, ref decimal target)
@@ -284,7 +284,7 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
         if (!IsValid() || !data.Contains(name))
 			return false;
 		
-        return decimal.TryParse(data[name].ToString(), out target);
+        return decimal.TryParse(data[name]?.ToString(), out target);
 	}
 
     public float GetFloat(string name, float defaultVal)

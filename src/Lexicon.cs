@@ -72,6 +72,12 @@ public class Lexicon {
 		case CharacterTextType.ConflictDrawn:
 			key += "Character" + characterIndex + "/ConflictDrawn";
 			break;
+		case CharacterTextType.Confused:
+			key += "Character" + characterIndex + "/Confused";
+			break;
+		case CharacterTextType.Random:
+			key += "Character" + characterIndex + "/Random";
+			break;
 		case CharacterTextType.Victory:
 			key += "Character" + characterIndex + "/Victory";
 			break;

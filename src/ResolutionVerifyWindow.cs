@@ -65,7 +65,7 @@ public class ResolutionVerifyWindow : DoomstarWindow
         param = parameters as ResolutionVerifyWindowParams;
 
         // record old resolution for revert purposes
-        previousResolution = Screen.currentResolution;
+        previousResolution = new Resolution { width = Screen.width, height = Screen.height };
         previousIsFullScreen = Screen.fullScreen;
 
         Screen.SetResolution(param.newResolution.width, param.newResolution.height,

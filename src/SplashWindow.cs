@@ -78,12 +78,12 @@ public class SplashWindow : DoomstarWindow {
 					var versionResponse = JsonUtility.FromJson<ItchVersionResponse>(www.text);
 					if(versionResponse.errors == null) {
 						var temp = ResourceSingleton<DoomstarSettings>.Instance.version;
-						// Dots are removed and the rest is parsed as an integer, so "1.2.3"
-						// becomes 123. A non-numeric part makes int.Parse throw.
-						var versionInt = int.Parse(temp.Replace(".", string.Empty));
+						// Versions compare part by part, so "1.10" is above "1.9.5". A missing or
+						// non-numeric version flags no update.
+						System.Version version, latestVersion;
+						var isVersionRead = System.Version.TryParse(temp, out version);
 						temp = versionResponse.latest;
-						var latestVersionInt = int.Parse(temp.Replace(".", string.Empty));
-						if(versionInt < latestVersionInt) {
+						if(isVersionRead && System.Version.TryParse(temp, out latestVersion) && version < latestVersion) {
 							// update is available!
 							ResourceSingleton<DoomstarSettings>.Instance.isUpdateAvailable = true;
 						}

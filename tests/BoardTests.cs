@@ -85,6 +85,15 @@ public class BoardTests {
 		Assert.Equal("1/1", Render(At(2, 7)).powerLbl.text);
 		Assert.Throws<ArgumentException>(() => Runner.Find("StageLIGHT_FIGHTER"));
 		Assert.False(Shows(0, 7, "BaseP1Placement"));
+
+		// A long lance, on either side, gets its own model.
+		Game.Quit();
+		var settings = new GameSettings();
+		settings.p1Entities = settings.p2Entities = Fleet(T.COMMAND_SHIP, 1, T.LONG_LANCE, 1, T.LIGHT_FIGHTER, 1);
+		SceneManager.instance.CreateGame(settings);
+		Runner.Run("wait 1");
+		Place(T.LONG_LANCE, 0, 7);
+		Assert.True(Shows(Render(At(0, 7)), "LongLance(Clone)"));
 	}
 
 	[Fact]

@@ -115,7 +115,11 @@ public class CampaignTests : IDisposable {
 	public void DevPanelTogglesFlagsStartsTestScenariosAndClearsPrefs() {
 		OpenMenu();
 		Runner.Run("press Alien");
+		// A flag already on when the panel first opens shows its toggle on.
+		DevTools.isUnlockScenarios = true;
 		Runner.Run("key BackQuote");
+		Assert.True(Runner.Find("unlockScenariosChk").GetComponent<CustomUIToggle>().toggleGraphics[0].activeSelf);
+		Runner.Run("press unlockScenariosChk");
 		Runner.Run("press unlockScenariosChk");
 		Assert.True(Runner.Find("unlockScenariosChk").GetComponent<CustomUIToggle>().toggleGraphics[0].activeSelf);
 		// The open window is redrawn at once: Alien's last scenario is now the selected one.
@@ -162,9 +166,6 @@ public class CampaignTests : IDisposable {
 		Player.me.GetOpponent().lastAffectedBoardEntity = EnemyCommandShip();
 		foreach(AI.Character c in EnumUtil.GetValues<AI.Character>()) {
 			foreach(Lexicon.CharacterTextType type in EnumUtil.GetValues<Lexicon.CharacterTextType>()) {
-				if(type == Lexicon.CharacterTextType.Confused || type == Lexicon.CharacterTextType.Random) {
-					continue;
-				}
 				for(var i = 0; i < 12; i++) {
 					var line = Lexicon.GetCharacterText(type, c);
 					Assert.NotEmpty(line);

@@ -15,6 +15,10 @@ public class JsonTests {
 		[JSON] public Crew missing;
 		[JSON] public List<Crew> crew;
 		[JSON] public int Hull { get; set; }
+		[JSON] public string Flag { get; set; }
+		[JSON] public List<Crew> Reserves { get; set; }
+		[JSON] public BoardEntity.State State { get; set; }
+		[JSON] public TurnAction.Type kind;
 		public int unmarked;
 	}
 
@@ -70,7 +74,7 @@ public class JsonTests {
 
 	[Fact]
 	public void MapperCopiesOnlyMarkedMembers() {
-		Ship ship = new Ship { name = "Nova", speed = 1.5f, captain = new Crew { name = "Kim", rank = 3 }, crew = new List<Crew> { new Crew { name = "Lee", rank = 1 } }, Hull = 9, unmarked = 4 };
+		Ship ship = new Ship { name = "Nova", speed = 1.5f, captain = new Crew { name = "Kim", rank = 3 }, crew = new List<Crew> { new Crew { name = "Lee", rank = 1 } }, Hull = 9, Flag = "red", State = BoardEntity.State.REVEALED, kind = TurnAction.Type.REVEAL_ENTITY, unmarked = 4 };
 		Hashtable table = JSONMapper.ToJSON(ship);
 		Assert.False(table.Contains("unmarked"));
 		Assert.False(table.Contains("missing"));
@@ -79,6 +83,10 @@ public class JsonTests {
 		Assert.Equal("Nova", back.name);
 		Assert.Equal(1.5f, back.speed);
 		Assert.Equal(9, back.Hull);
+		Assert.Equal("red", back.Flag);
+		Assert.Null(back.Reserves);
+		Assert.Equal(BoardEntity.State.REVEALED, back.State);
+		Assert.Equal(TurnAction.Type.REVEAL_ENTITY, back.kind);
 		Assert.Equal("Kim", back.captain.name);
 		Assert.Equal(3, back.captain.rank);
 		Assert.Null(back.missing);
@@ -96,7 +104,7 @@ public class JsonTests {
 
 	[Fact]
 	public void WrapperFallsBackOnUnreadableValues() {
-		JSONWrapper json = new JSONWrapper("{\"n\":3.5,\"t\":\"JUMP\",\"list\":[\"MOVE\",\"JUMP\",\"REVEAL_ENTITY\"],\"s\":\"a &amp; b\"}");
+		JSONWrapper json = new JSONWrapper("{\"n\":3.5,\"t\":\"JUMP\",\"list\":[\"MOVE\",\"JUMP\",\"REVEAL_ENTITY\"],\"s\":\"a &amp; b\",\"z\":null}");
 		Assert.Equal(-1, json.GetInt("n", -1));
 		Assert.Equal(TurnAction.Type.REVEAL_ENTITY, json.GetEnum("t", TurnAction.Type.REVEAL_ENTITY));
 		List<TurnAction.Type> types = null;
@@ -104,5 +112,10 @@ public class JsonTests {
 		Assert.Equal(new[] { TurnAction.Type.MOVE, TurnAction.Type.REVEAL_ENTITY }, types);
 		Assert.Equal("a & b", json.GetString("s"));
 		Assert.Equal("none", json.GetString("missing", "none"));
+		// An explicit null reads as the default.
+		Assert.Equal(7, json.GetInt("z", 7));
+		Assert.True(json.GetBool("z", true));
+		Assert.Equal(8L, json.GetLong("z", 8));
+		Assert.Equal(0.5f, json.GetFloat("z", 0.5f));
 	}
 }

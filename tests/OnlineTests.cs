@@ -16,12 +16,14 @@ using Mode = MultiplayerGameInfo.ExistingGameMode;
 
 public class OnlineTests : IClassFixture<OnlineTests.Server>, IDisposable {
 
-	// The GameServer stand-in on a free loopback port, serving its example data.json.
+	// The GameServer stand-in on a free loopback port, serving its example data.json or the given file.
 	public class Server : IDisposable {
 		public string url;
 		Process process;
 
-		public Server() {
+		public Server() : this("data.json") {}
+
+		internal Server(string data) {
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			var port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -33,7 +35,7 @@ public class OnlineTests : IClassFixture<OnlineTests.Server>, IDisposable {
 			}
 			dir = Path.Combine(dir, "stubs", "GameServer");
 			var dll = Directory.GetFiles(Path.Combine(dir, "bin"), "GameServer.dll", SearchOption.AllDirectories).OrderBy(File.GetLastWriteTime).Last();
-			process = Process.Start("dotnet", $"\"{dll}\" \"{Path.Combine(dir, "data.json")}\" {port}");
+			process = Process.Start("dotnet", $"\"{dll}\" \"{Path.Combine(dir, data)}\" {port}");
 			for(var i = 0; i < 100; i++) {
 				try {
 					new TcpClient("127.0.0.1", port).Dispose();
@@ -247,5 +249,17 @@ public class OnlineTests : IClassFixture<OnlineTests.Server>, IDisposable {
 		Start(Platform.Itch);
 		Assert.Equal(newer, settings.isUpdateAvailable);
 		Assert.Equal(newer, ((MainMenuWindow)MiroRix.UI.WindowManager.instance.GetCurrentWindow()).updateLbl.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AnItchReplyWithNoLatestVersionStillOpensTheMenu() {
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, "data.json"), "{\"users\":[],\"matches\":[]}");
+		using(var bare = new Server(Path.Combine(dir, "data.json"))) {
+			WWW.hostMap = "itch.io=" + bare.url.Substring(7);
+			settings.buildType = DoomstarSettings.BuildType.Production;
+			Start(Platform.Itch);
+		}
+		Assert.False(settings.isUpdateAvailable);
 	}
 }

@@ -106,6 +106,7 @@ namespace UnityEngine {
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static int Max(int a, int b) => a > b ? a : b;
 		public static float Abs(float f) => Math.Abs(f);
+		public static float DeltaAngle(float current, float target) => ((target - current) % 360f + 540f) % 360f - 180f;
 		public static int Abs(int i) => Math.Abs(i);
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
