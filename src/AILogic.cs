@@ -119,7 +119,7 @@ public class AILogic
 			{
 			case AI.SetupIntelligence.BASIC:
 			case AI.SetupIntelligence.GOOD:
-				rnd = UnityEngine.Random.Range(0, (int)backRowPositions.Count);
+				rnd = UnityEngine.Random.Range(0, backRowPositions.Count);
 				commandShipEntity.SetPosition(backRowPositions[rnd]);
 				backRowPositions.RemoveAt(rnd);
 				break;
@@ -137,7 +137,7 @@ public class AILogic
 						availablePositions.AddRange(frontRowPositions.FindAll(_pos => _pos.x == game.board.width - 3));
 					}
 
-					rnd = UnityEngine.Random.Range(0, (int)availablePositions.Count);
+					rnd = UnityEngine.Random.Range(0, availablePositions.Count);
 					BoardPosition pos = availablePositions[rnd];
 					commandShipEntity.SetPosition(pos);
 					backRowPositions.Remove(pos);
@@ -145,7 +145,7 @@ public class AILogic
 				}
 				else
 				{
-					rnd = UnityEngine.Random.Range(0, (int)backRowPositions.Count);
+					rnd = UnityEngine.Random.Range(0, backRowPositions.Count);
 					commandShipEntity.SetPosition(backRowPositions[rnd]);
 					backRowPositions.RemoveAt(rnd);
 				}
@@ -162,9 +162,9 @@ public class AILogic
 			// handled by RandomlyPlaceBoardEntities.
 			for (int attempts = 50; attempts >= 0; attempts--)
 			{
-				rnd = UnityEngine.Random.Range(0, (int)frontRowPositions.Count);
+				rnd = UnityEngine.Random.Range(0, frontRowPositions.Count);
 				BoardPosition pos = frontRowPositions[rnd];
-				bool withinBounds = true;
+				bool canPlace = true;
 
 				// The check for a command ship on the next row back needs the command ship already
 				// placed, so this section has to run after it.
@@ -184,11 +184,11 @@ public class AILogic
 					BoardEntity entCheck = game.board.GetBoardEntityByPositionAndPlayer(posToCheck, aiPlayer);
 					if (entCheck != null && entCheck.type == BoardEntity.Type.COMMAND_SHIP)
 					{
-						withinBounds = false;
+						canPlace = false;
 					}
 				}
 
-				if (withinBounds)
+				if (canPlace)
 				{
 					ent.SetPosition(pos);
 					frontRowPositions.Remove(pos);
@@ -209,7 +209,7 @@ public class AILogic
 				// placement.
 				if (frontRowPositions.Count > 0)
 				{
-					rnd = UnityEngine.Random.Range(0, (int)frontRowPositions.Count);
+					rnd = UnityEngine.Random.Range(0, frontRowPositions.Count);
 					ent.SetPosition(frontRowPositions[rnd]);
 
 					frontRowPositions.RemoveAt(rnd);
@@ -234,7 +234,7 @@ public class AILogic
 		float rnd = UnityEngine.Random.Range(0f, 1f);
 		if (rnd < 0.25f)
 		{
-			float chatLength = TriggerDialogue(Lexicon.CharacterTextType.Thinking);
+			TriggerDialogue(Lexicon.CharacterTextType.Thinking);
 			yield return new WaitForSeconds(0.2f);
 		}
 
@@ -358,7 +358,7 @@ public class AILogic
 				{
 					if (oppMoves[l].endPosition == turnAction.boardEntity.position)
 					{ // is current position under attack
-						float danger = (float)oppAction.boardEntity.EstimatePowerByAI(BoardEntity.PowerType.DEFENCE, avgUnknownDefPower, turnAction.boardEntity.type);
+						float danger = oppAction.boardEntity.EstimatePowerByAI(BoardEntity.PowerType.DEFENCE, avgUnknownDefPower, turnAction.boardEntity.type);
 						if (danger > turnAction.boardEntity.aiImmediateDanger)
 						{
 							turnAction.boardEntity.aiImmediateDanger = danger;
@@ -461,7 +461,7 @@ public class AILogic
 
 				if (potentialAttackBoardEntity != null && potentialAttackBoardEntity.IsAlive() && potentialAttackBoardEntity.position == endActionMove.boardEntity.position)
 				{
-					targetBoardTile.aiEstimatedDefence[endActionMove.boardEntity] = (float)potentialAttackBoardEntity.EstimatePowerByAI(BoardEntity.PowerType.DEFENCE, avgUnknownDefPower, move.boardEntity.type);
+					targetBoardTile.aiEstimatedDefence[endActionMove.boardEntity] = potentialAttackBoardEntity.EstimatePowerByAI(BoardEntity.PowerType.DEFENCE, avgUnknownDefPower, move.boardEntity.type);
 				}
 
 				// calculate danger for moving here
@@ -490,7 +490,7 @@ public class AILogic
 					{
 						if (oppMoves[l].endPosition == endActionMove.boardEntity.position)
 						{
-							targetBoardTile.aiSubsequentDanger[endActionMove.boardEntity] = (float)oppAction.boardEntity.EstimatePowerByAI(BoardEntity.PowerType.ATTACK, avgUnknownAttPower, move.boardEntity.type);
+							targetBoardTile.aiSubsequentDanger[endActionMove.boardEntity] = oppAction.boardEntity.EstimatePowerByAI(BoardEntity.PowerType.ATTACK, avgUnknownAttPower, move.boardEntity.type);
 						}
 					}
 				}
@@ -632,7 +632,7 @@ public class AILogic
 			}
 
 			// One candidate is chosen at random, so equal setups can play out differently.
-			TurnAction selectedTurn = validTurnActions[UnityEngine.Random.Range(0, (int)validTurnActions.Count)];
+			TurnAction selectedTurn = validTurnActions[UnityEngine.Random.Range(0, validTurnActions.Count)];
 
 			Debug.Log("---selectedTurn.subMoves.Count:" + selectedTurn.subMoves.Count);
 			for (int i = 0; i < selectedTurn.subMoves.Count; i++)
