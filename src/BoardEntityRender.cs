@@ -118,7 +118,7 @@ public class BoardEntityRender : MonoBehaviour
       Debug.Log("AnimateMoveCo---targetPosition:" + targetPosition + ", nextTargetPosition:" +  nextTargetPosition);
 		isAnimating = true;
 		AudioManager.instance.PlayOneShotById("CapitalShip_Move");
-		initRotationTime = GetTurnSpeed();
+		initRotationTime = GetTurnDuration();
 		// Only the four axis directions are mapped; any other direction leaves targetVector3 at
 		// the current forward, so no turn plays.
 		BoardPosition targetDir = (targetPosition - boardEntity.position).ToDirection();
@@ -256,7 +256,7 @@ public class BoardEntityRender : MonoBehaviour
 	}
 	System.Collections.IEnumerator AnimConflictAttackCo()
 	{
-		float attackSFXLength = AudioManager.instance.PlayOneShotById(boardEntity.GetAttackSFX());
+		AudioManager.instance.PlayOneShotById(boardEntity.GetAttackSFX());
 		yield break;
 	}
 	System.Collections.IEnumerator AnimConflictDestroyedCo(int destroyedThisTurnCount)
@@ -318,7 +318,7 @@ public class BoardEntityRender : MonoBehaviour
 		explosion.transform.localPosition = Vector3.zero;
 		explosion.transform.localScale = Vector3.one;
 		explosion.SetActive(true);
-		float explosionLength = AudioManager.instance.PlayOneShotById(boardEntity.GetExplosionSFX());
+		AudioManager.instance.PlayOneShotById(boardEntity.GetExplosionSFX());
 		yield return new WaitForSeconds(prt.duration);
 		isAnimating = false;
 	}
@@ -532,7 +532,7 @@ public class BoardEntityRender : MonoBehaviour
 		}
 	}
 
-	float GetTurnSpeed()
+	float GetTurnDuration()
 	{
 		// Unseen ships use a generic time so turn speed cannot reveal their type, except known
 		// fighters, which use the fighter-class time.
@@ -652,30 +652,30 @@ public class BoardEntityRender : MonoBehaviour
 		}
 		// Tiles are 5.3 units apart; board y maps to world -z. Position (2, 3) gives (10.6, 2.2,
 		// -15.9).
-		Vector3 pos = new Vector3(boardPosition.x * 5.3f, FLOOR_OFFSET, -boardPosition.y * 5.3f);
+		Vector3 pos = new Vector3(boardPosition.x * GameRender.TILE_SIZE, FLOOR_OFFSET, -boardPosition.y * GameRender.TILE_SIZE);
 		if (subTileLocation == 0)
 		{
 			// Sub-tile offsets are a third of a tile, about 1.77 units. Codes other than 0 to 3
 			// and 10 leave the tile centre.
-			pos.x -= 5.3f / 3f;
+			pos.x -= GameRender.TILE_SIZE / 3f;
 		}
 		else if (subTileLocation == 1)
 		{
-			pos.x += 5.3f / 3f;
+			pos.x += GameRender.TILE_SIZE / 3f;
 		}
 		else if (subTileLocation == 2)
 		{
-			pos.x -= 5.3f / 3f;
-			pos.z += 5.3f / 3f;
+			pos.x -= GameRender.TILE_SIZE / 3f;
+			pos.z += GameRender.TILE_SIZE / 3f;
 		}
 		else if (subTileLocation == 3)
 		{
-			pos.x -= 5.3f / 3f;
-			pos.z -= 5.3f / 3f;
+			pos.x -= GameRender.TILE_SIZE / 3f;
+			pos.z -= GameRender.TILE_SIZE / 3f;
 		}
 		else if (subTileLocation == 10)
 		{
-			pos.y += 5.3f / 1.5f;
+			pos.y += GameRender.TILE_SIZE / 1.5f;
 		}
 		return pos;
 	}

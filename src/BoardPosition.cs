@@ -22,8 +22,8 @@ public class BoardPosition : IJSONEntity, IJSONEncodable
 	/// </summary>
 	public static int Distance(BoardPosition a, BoardPosition b)
 	{
-		BoardPosition boardPosition = a - b;
-		return Mathf.Max(Mathf.Abs(boardPosition.x), Mathf.Abs(boardPosition.y));
+		BoardPosition delta = a - b;
+		return Mathf.Max(Mathf.Abs(delta.x), Mathf.Abs(delta.y));
 	}
 
 	/// <summary>
@@ -31,8 +31,8 @@ public class BoardPosition : IJSONEntity, IJSONEncodable
 	/// </summary>
 	public static int OrthogonalDistance(BoardPosition a, BoardPosition b)
 	{
-		BoardPosition boardPosition = a - b;
-		return Mathf.Abs(boardPosition.x) + Mathf.Abs(boardPosition.y);
+		BoardPosition delta = a - b;
+		return Mathf.Abs(delta.x) + Mathf.Abs(delta.y);
 	}
 
 	public static BoardPosition operator +(BoardPosition a, BoardPosition b)
@@ -80,16 +80,16 @@ public class BoardPosition : IJSONEntity, IJSONEncodable
 	/// </summary>
 	public BoardPosition Reverse()
 	{
-		BoardPosition boardPosition = this.Clone();
-		if (boardPosition.x != 0)
+		BoardPosition result = this.Clone();
+		if (result.x != 0)
 		{
-			boardPosition.x = -boardPosition.x;
+			result.x = -result.x;
 		}
-		if (boardPosition.y != 0)
+		if (result.y != 0)
 		{
-			boardPosition.y = -boardPosition.y;
+			result.y = -result.y;
 		}
-		return boardPosition;
+		return result;
 	}
 
 	/// <summary>
@@ -97,24 +97,24 @@ public class BoardPosition : IJSONEntity, IJSONEncodable
 	/// </summary>
 	public BoardPosition ToDirection()
 	{
-		BoardPosition boardPosition = this.Clone();
-		if (boardPosition.x > 1)
+		BoardPosition result = this.Clone();
+		if (result.x > 1)
 		{
-			boardPosition.x = 1;
+			result.x = 1;
 		}
-		if (boardPosition.x < -1)
+		if (result.x < -1)
 		{
-			boardPosition.x = -1;
+			result.x = -1;
 		}
-		if (boardPosition.y > 1)
+		if (result.y > 1)
 		{
-			boardPosition.y = 1;
+			result.y = 1;
 		}
-		if (boardPosition.y < -1)
+		if (result.y < -1)
 		{
-			boardPosition.y = -1;
+			result.y = -1;
 		}
-		return boardPosition;
+		return result;
 	}
 
 	public BoardPosition Clone()
@@ -146,9 +146,9 @@ public class BoardPosition : IJSONEntity, IJSONEncodable
 
 	public virtual string ConvertToJSON()
 	{
-		JSONWrapper jSONWrapper = new JSONWrapper();
-		jSONWrapper.Put("x", this.x);
-		jSONWrapper.Put("y", this.y);
-		return jSONWrapper.ConvertToJSON();
+		JSONWrapper json = new JSONWrapper();
+		json.Put("x", this.x);
+		json.Put("y", this.y);
+		return json.ConvertToJSON();
 	}
 }
