@@ -473,7 +473,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity {
 			int dataSize = SteamRemoteStorage.GetFileSize("myDoomstarUser.dat");
 			byte[] data = new byte[dataSize];
 			SteamRemoteStorage.FileRead("myDoomstarUser.dat", data, dataSize);
-			PopulateFromJSON(new JSONWrapper(PopulateFromBytes(data)));
+			PopulateFromJSON(new JSONWrapper(ConvertFromBytes(data)));
 		}
 	}
 	
@@ -633,7 +633,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity {
 	/// Layout: a 4-byte little-endian length followed by that many UTF-8 bytes; e.g. "{}" gives 02
 	/// 00 00 00 7B 7D.
 	/// </summary>
-	private string PopulateFromBytes(byte[] buffer) {
+	private string ConvertFromBytes(byte[] buffer) {
 		int offset = 0;
 		int chunkSize = sizeof(Int32);
 		byte[] outChunk = new byte[chunkSize];
@@ -694,10 +694,10 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity {
 	public virtual void PopulateFromJSON(JSONWrapper json)
 	{
 		id = json.GetInt("id");
-		string tmp = json.GetString("steamUId", string.Empty);
+		string steamUId = json.GetString("steamUId", string.Empty);
 		// An empty or missing steamUId leaves steamId unchanged.
-		if (tmp.Length > 0) {
-			steamId = new CSteamID(UInt64.Parse(tmp));
+		if (steamUId.Length > 0) {
+			steamId = new CSteamID(UInt64.Parse(steamUId));
 		}
 		
 		name = json.GetString("name");

@@ -87,7 +87,7 @@ public class SinglePlayerMenuWindow : DoomstarWindow {
 
 		var sortedChars = EnumUtil.GetValues<AI.Character>();
 		foreach(var character in sortedChars) {
-			var panel = (ScenarioPanel)this.CustomInstantiate(scenarioPanelPrefab);
+			var panel = this.CustomInstantiate(scenarioPanelPrefab);
 			panel.transform.SetParent(contentView);
 			panel.transform.localScale = Vector3.one;
 			// Indexing [0] requires every character to have at least one scenario.

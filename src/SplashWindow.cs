@@ -77,13 +77,11 @@ public class SplashWindow : DoomstarWindow {
 				if(string.IsNullOrEmpty(www.error)) {
 					var versionResponse = JsonUtility.FromJson<ItchVersionResponse>(www.text);
 					if(versionResponse.errors == null) {
-						var temp = ResourceSingleton<DoomstarSettings>.Instance.version;
 						// Versions compare part by part, so "1.10" is above "1.9.5". A missing or
 						// non-numeric version flags no update.
 						System.Version version, latestVersion;
-						var isVersionRead = System.Version.TryParse(temp, out version);
-						temp = versionResponse.latest;
-						if(isVersionRead && System.Version.TryParse(temp, out latestVersion) && version < latestVersion) {
+						var isVersionRead = System.Version.TryParse(ResourceSingleton<DoomstarSettings>.Instance.version, out version);
+						if(isVersionRead && System.Version.TryParse(versionResponse.latest, out latestVersion) && version < latestVersion) {
 							// update is available!
 							ResourceSingleton<DoomstarSettings>.Instance.isUpdateAvailable = true;
 						}
