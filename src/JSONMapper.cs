@@ -30,9 +30,9 @@ public class JSONMapper
             if (fieldType.GetGenericTypeDefinition() == typeof(List<>))
             {
                 ArrayList list = new ArrayList();
-                foreach (var item1 in fieldValue as ICollection)
+                foreach (var element in fieldValue as ICollection)
                 {
-                    list.Add(ToJSON(item1));
+                    list.Add(ToJSON(element));
                 }
                 target.Add(fieldName, list);
             }
@@ -69,8 +69,8 @@ public class JSONMapper
     {
         // The attribute check compares exact types, so a subclass of JSONAttribute does not mark a
         // member.
-        PropertyInfo[] Props = item.GetType().GetProperties();
-        foreach (PropertyInfo prop in Props)
+        PropertyInfo[] props = item.GetType().GetProperties();
+        foreach (PropertyInfo prop in props)
         {
             bool hasAttr = false;
             object[] attributes = prop.GetCustomAttributes(true);
@@ -103,20 +103,20 @@ public class JSONMapper
                     // The stored value must be an ArrayList whose items are each an IDictionary.
                     // Each element is built with its parameterless constructor, so the element
                     // type needs one.
-                    foreach (object item1 in (ArrayList)json[prop.Name])
+                    foreach (object elementJson in (ArrayList)json[prop.Name])
                     {
-                        object obj2 = Activator.CreateInstance(prop.PropertyType.GetGenericArguments()[0]);
-                        FromJSON((IDictionary)item1, obj2);
-                        list.Add(obj2);
+                        object element = Activator.CreateInstance(prop.PropertyType.GetGenericArguments()[0]);
+                        FromJSON((IDictionary)elementJson, element);
+                        list.Add(element);
                     }
                     prop.SetValue(item, list, null);
                 }
             }
             else if (prop.PropertyType.IsClass && prop.PropertyType != typeof(string))
             {
-                object obj2 = Activator.CreateInstance(prop.PropertyType);
-                FromJSON((IDictionary)json[prop.Name], obj2);
-                prop.SetValue(item, obj2, null);
+                object nested = Activator.CreateInstance(prop.PropertyType);
+                FromJSON((IDictionary)json[prop.Name], nested);
+                prop.SetValue(item, nested, null);
             }
             else if (prop.PropertyType.IsEnum)
             {
@@ -175,20 +175,20 @@ public class JSONMapper
                 if (fieldInfo.FieldType.GetGenericTypeDefinition() == typeof(List<>))
                 {
                     IList list = Activator.CreateInstance(fieldInfo.FieldType) as IList;
-                    foreach (object item1 in (ArrayList)json[fieldInfo.Name])
+                    foreach (object elementJson in (ArrayList)json[fieldInfo.Name])
                     {
-                        object obj2 = Activator.CreateInstance(fieldInfo.FieldType.GetGenericArguments()[0]);
-                        FromJSON((IDictionary)item1, obj2);
-                        list.Add(obj2);
+                        object element = Activator.CreateInstance(fieldInfo.FieldType.GetGenericArguments()[0]);
+                        FromJSON((IDictionary)elementJson, element);
+                        list.Add(element);
                     }
                     fieldInfo.SetValue(item, list);
                 }
             }
             else if (fieldInfo.FieldType.IsClass && fieldInfo.FieldType != typeof(string))
             {
-                object obj2 = Activator.CreateInstance(fieldInfo.FieldType);
-                FromJSON((IDictionary)json[fieldInfo.Name], obj2);
-                fieldInfo.SetValue(item, obj2);
+                object nested = Activator.CreateInstance(fieldInfo.FieldType);
+                FromJSON((IDictionary)json[fieldInfo.Name], nested);
+                fieldInfo.SetValue(item, nested);
             }
             else if (fieldInfo.FieldType.IsEnum)
             {

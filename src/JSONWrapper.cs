@@ -172,12 +172,12 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
     {
         // The match is by exact, case-sensitive member name. Numeric text or an unknown name
         // yields defaultVal.
-        string retVal = GetString(name, defaultVal.ToString());
+        string storedName = GetString(name, defaultVal.ToString());
 
         Array values = Enum.GetValues(typeof(T));
         foreach(Enum val in values)
         {
-            if(val.ToString() == retVal)
+            if(val.ToString() == storedName)
                 return (T)Enum.Parse(typeof(T), val.ToString());
         }
 
@@ -579,10 +579,10 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
         if (!IsValid() || !data.Contains(name))
             return default(T);
 
-        IDictionary objWrapper = GetObject(name);
-        if (objWrapper == null) return default(T);
+        IDictionary obj = GetObject(name);
+        if (obj == null) return default(T);
 
-        return ToCustomeType<T>(objWrapper, factorys);
+        return ToCustomeType<T>(obj, factorys);
     }
 
     private T ToCustomeType<T>(IDictionary obj, Dictionary<string, GetDefaultEntity> factorys) where T : IJSONEntity
