@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using T = BoardEntity.Type;
 
-// Issue 7: the board view and its input, driven through the host's scene, Input and camera.
+// The board view and its input, driven through the host's scene, Input and camera.
 public class BoardTests {
 
 	static Board board => Game.instance.board;

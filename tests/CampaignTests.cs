@@ -6,7 +6,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the campaign menu, progress, the developer panel and dialogue, through the host's scene.
+// The campaign menu, progress, the developer panel and dialogue, through the host's scene.
 public class CampaignTests : IDisposable {
 
 	public CampaignTests() {

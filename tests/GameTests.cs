@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using T = BoardEntity.Type;
 
-// Issue 6: the game rules, turns and the AI, on the scene the host builds.
+// The game rules, turns and the AI, on the scene the host builds.
 public class GameTests {
 
 	static Board board => Game.instance.board;

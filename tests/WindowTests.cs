@@ -6,7 +6,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: start, menus, the resolution check, alerts and pause, through the host's scene.
+// Start, menus, the resolution check, alerts and pause, through the host's scene.
 public class WindowTests {
 
 	public WindowTests() {
